@@ -453,4 +453,224 @@ namespace LearningCenter.CommonSvr {
             }
         }
     }
+    
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(Student))]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(Class))]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(User))]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.233")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.valdavia.com/npels/commonsvc/")]
+    public abstract partial class Info {
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.0.30319.233")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Web.Services.WebServiceBindingAttribute(Name="CommonServiceSoap", Namespace="http://www.valdavia.com/npels/commonsvc/")]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(Info))]
+    public partial class CommonService : System.Web.Services.Protocols.SoapHttpClientProtocol {
+        
+        public CommonService() {
+            this.Url = global::LearningCenter.Properties.Settings.Default.LearningCenter_CommonSvr_CommonService;
+        }
+
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/UserLogin", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public User UserLogin(string account, string password) {
+            object[] results = this.Invoke("UserLogin", new object[] {
+                        account, password});
+            return ((User)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/GetUserInfo", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public User GetUserInfo(string sessionToken) {
+            object[] results = this.Invoke("GetUserInfo", new object[] {
+                        sessionToken});
+            return ((User)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/UserLogout", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public void UserLogout(string sessionToken) {
+            this.Invoke("UserLogout", new object[] {
+                        sessionToken});
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/GetConfigTable", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public string GetConfigTable() {
+            object[] results = this.Invoke("GetConfigTable", new object[0]);
+            return ((string)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/GetMenuTable", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public string GetMenuTable(string sessionToken) {
+            object[] results = this.Invoke("GetMenuTable", new object[] {
+                        sessionToken});
+            return ((string)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/GetStudentInfo", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public Student GetStudentInfo(string sessionToken) {
+            object[] results = this.Invoke("GetStudentInfo", new object[] {
+                        sessionToken});
+            return ((Student)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/GetClassInfo", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public Class GetClassInfo(string sessionToken) {
+            object[] results = this.Invoke("GetClassInfo", new object[] {
+                        sessionToken});
+            return ((Class)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/GetStudentClasses", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public Class[] GetStudentClasses(string sessionToken) {
+            object[] results = this.Invoke("GetStudentClasses", new object[] {
+                        sessionToken});
+            return ((Class[])(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/SwitchCourse", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public void SwitchCourse(string sessionToken, string classNo) {
+            this.Invoke("SwitchCourse", new object[] {
+                        sessionToken, classNo});
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/GetUnitSetups", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public string GetUnitSetups(string sessionToken, string classNo) {
+            object[] results = this.Invoke("GetUnitSetups", new object[] {
+                        sessionToken, classNo});
+            return ((string)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/GetAssistResources", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public string GetAssistResources(string sessionToken, string classNo) {
+            object[] results = this.Invoke("GetAssistResources", new object[] {
+                        sessionToken, classNo});
+            return ((string)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/DownloadLearnInfo", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public string DownloadLearnInfo(string sessionToken, string classNo, string materialName, string unitName) {
+            object[] results = this.Invoke("DownloadLearnInfo", new object[] {
+                        sessionToken, classNo, materialName, unitName});
+            return ((string)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/DownloadAssistLearnInfo", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public string DownloadAssistLearnInfo(string sessionToken, string classNo, string assistName, string unitName) {
+            object[] results = this.Invoke("DownloadAssistLearnInfo", new object[] {
+                        sessionToken, classNo, assistName, unitName});
+            return ((string)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/UpdateLearnInfo", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public int UpdateLearnInfo(string learnInfoXml, string sessionToken) {
+            object[] results = this.Invoke("UpdateLearnInfo", new object[] {
+                        learnInfoXml, sessionToken});
+            return ((int)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/UpdateAssistLearnInfo", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public int UpdateAssistLearnInfo(string assistLearnInfoXml, string sessionToken) {
+            object[] results = this.Invoke("UpdateAssistLearnInfo", new object[] {
+                        assistLearnInfoXml, sessionToken});
+            return ((int)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/GetServerCurrentTime", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public string GetServerCurrentTime() {
+            object[] results = this.Invoke("GetServerCurrentTime", new object[0]);
+            return ((string)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/AddStudentStutyTimeInfo", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public long AddStudentStutyTimeInfo(string sessionToken, string classNo, int statType, string materialName, string unitName) {
+            object[] results = this.Invoke("AddStudentStutyTimeInfo", new object[] {
+                        sessionToken, classNo, statType, materialName, unitName});
+            return ((long)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/UpdateStudentStudyEndTime", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public long UpdateStudentStudyEndTime(string sessionToken, long studyTimeInfoId) {
+            object[] results = this.Invoke("UpdateStudentStudyEndTime", new object[] {
+                        sessionToken, studyTimeInfoId});
+            return ((long)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/GetTestControlType", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public int GetTestControlType(string classNo, string materialName, string unitName) {
+            object[] results = this.Invoke("GetTestControlType", new object[] {
+                        classNo, materialName, unitName});
+            return ((int)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/CanStartTest", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public bool CanStartTest(string classNo, string materialName, string unitName) {
+            object[] results = this.Invoke("CanStartTest", new object[] {
+                        classNo, materialName, unitName});
+            return ((bool)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/UnitTestDone", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public bool UnitTestDone(string sessionToken, string classNo, string materialName, string unitName) {
+            object[] results = this.Invoke("UnitTestDone", new object[] {
+                        sessionToken, classNo, materialName, unitName});
+            return ((bool)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/RequestTestName", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public string RequestTestName(string sessionToken, string materialName, string unitName) {
+            object[] results = this.Invoke("RequestTestName", new object[] {
+                        sessionToken, materialName, unitName});
+            return ((string)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/SubmitAnswer", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public void SubmitAnswer(string sessionToken, string classNo, string materialName, string unitName, string testPaperName, string answer, int testTime) {
+            this.Invoke("SubmitAnswer", new object[] {
+                        sessionToken, classNo, materialName, unitName, testPaperName, answer, testTime});
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/CheckStuMaterialAuth", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public bool CheckStuMaterialAuth(string sessionToken, string material, ref string name, ref int addCount) {
+            object[] results = this.Invoke("CheckStuMaterialAuth", new object[] {
+                        sessionToken, material, name, addCount});
+            name = ((string)(results[1]));
+            addCount = ((int)(results[2]));
+            return ((bool)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/SetStuMaterialAuth", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public int SetStuMaterialAuth(string sessionToken, string material, string authCode) {
+            object[] results = this.Invoke("SetStuMaterialAuth", new object[] {
+                        sessionToken, material, authCode});
+            return ((int)(results[0]));
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/UploadClientLog", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public void UploadClientLog(string log, string sessionToken) {
+            this.Invoke("UploadClientLog", new object[] {
+                        log, sessionToken});
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/UploadErrorInfo", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public void UploadErrorInfo(string error, string schoolName, string account, string version, string errorTime, string osName, string browserVersion) {
+            this.Invoke("UploadErrorInfo", new object[] {
+                        error, schoolName, account, version, errorTime, osName, browserVersion});
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/updateAlive", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public void updateAlive(string aliveId) {
+            this.Invoke("updateAlive", new object[] {
+                        aliveId});
+        }
+        
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.valdavia.com/npels/commonsvc/deleteAlive", RequestNamespace="http://www.valdavia.com/npels/commonsvc/", ResponseNamespace="http://www.valdavia.com/npels/commonsvc/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        public void deleteAlive(string aliveId) {
+            this.Invoke("deleteAlive", new object[] {
+                        aliveId});
+        }
+    }
 }
