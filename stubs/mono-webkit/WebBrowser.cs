@@ -9,7 +9,6 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Windows.Forms;
 using Mono.WebBrowser;
 using Mono.WebBrowser.DOM;
@@ -19,7 +18,6 @@ namespace Mono.WebKit
 {
     public class WebBrowser : IWebBrowser, INavigation
     {
-        private SynchronizationContext ui;
         private Control view;
         private readonly List<string> history = new List<string>();
         private int index = -1;
@@ -33,9 +31,8 @@ namespace Mono.WebKit
 
         public bool Load(IntPtr handle, int width, int height)
         {
-            ui = SynchronizationContext.Current ?? new SynchronizationContext();
             view = Control.FromHandle(handle);
-            if (view != null) view.Paint += Paint;
+            view.Paint += Paint;
             return true;
         }
 
@@ -54,39 +51,38 @@ namespace Mono.WebKit
             LoadStartedEventArgs started = new LoadStartedEventArgs(url, string.Empty);
             if (LoadStarted != null) LoadStarted(this, started);
             if (started.Cancel) return;
-            ThreadPool.QueueUserWorkItem(delegate
+            // The page is fetched at once, and the load events are posted behind the caller's work,
+            // so that they are handled before the caller's next timer tick.
+            string html;
+            try
             {
-                string html;
-                try
+                Uri uri = new Uri(url);
+                if (uri.IsFile) html = File.ReadAllText(uri.LocalPath);
+                else using (WebClient client = new WebClient { Encoding = Encoding.UTF8 }) html = client.DownloadString(uri);
+            }
+            catch (WebException ex)
+            {
+                html = ex.Response == null ? "<title>" + ex.Message + "</title>" : new StreamReader(ex.Response.GetResponseStream()).ReadToEnd();
+            }
+            catch (Exception ex)
+            {
+                html = "<title>" + ex.Message + "</title>";
+            }
+            view.BeginInvoke((MethodInvoker)delegate
+            {
+                if (historyIndex < 0)
                 {
-                    Uri uri = new Uri(url);
-                    if (uri.IsFile) html = File.ReadAllText(uri.LocalPath);
-                    else using (WebClient client = new WebClient { Encoding = Encoding.UTF8 }) html = client.DownloadString(uri);
+                    history.RemoveRange(index + 1, history.Count - index - 1);
+                    history.Add(url);
+                    index = history.Count - 1;
                 }
-                catch (WebException ex)
-                {
-                    html = ex.Response == null ? "<title>" + ex.Message + "</title>" : new StreamReader(ex.Response.GetResponseStream()).ReadToEnd();
-                }
-                catch (Exception ex)
-                {
-                    html = "<title>" + ex.Message + "</title>";
-                }
-                ui.Post(delegate
-                {
-                    if (historyIndex < 0)
-                    {
-                        history.RemoveRange(index + 1, history.Count - index - 1);
-                        history.Add(url);
-                        index = history.Count - 1;
-                    }
-                    else index = historyIndex;
-                    window.Raise("Unload");
-                    document = new Document(url, html, window);
-                    if (LoadCommited != null) LoadCommited(this, new LoadCommitedEventArgs(url));
-                    if (LoadFinished != null) LoadFinished(this, new LoadFinishedEventArgs(url));
-                    window.Raise("Load");
-                    if (view != null) view.Invalidate();
-                }, null);
+                else index = historyIndex;
+                window.Raise("Unload");
+                document = new Document(url, html, window);
+                if (LoadCommited != null) LoadCommited(this, new LoadCommitedEventArgs(url));
+                if (LoadFinished != null) LoadFinished(this, new LoadFinishedEventArgs(url));
+                window.Raise("Load");
+                view.Invalidate();
             });
         }
 
@@ -105,7 +101,19 @@ namespace Mono.WebKit
             return true;
         }
         public void Reload() { Reload(ReloadOption.None); }
-        public void Reload(ReloadOption option) { if (index >= 0) Open(history[index], index); }
+        public void Reload(ReloadOption option)
+        {
+            if (index < 0) return;
+            // Mono's Windows Forms repaints a control whose Enabled changes (a modal box opens or
+            // closes) through Refresh(), which its WebBrowser turns into a reload. IE keeps the page
+            // then, so the loaded page is handed back as it is.
+            if (document != null && new System.Diagnostics.StackTrace().ToString().Contains("OnEnabledChanged"))
+            {
+                if (LoadFinished != null) LoadFinished(this, new LoadFinishedEventArgs(document.Url));
+                return;
+            }
+            Open(history[index], index);
+        }
         public bool CanGoBack { get { return index > 0; } }
         public bool CanGoForward { get { return index >= 0 && index < history.Count - 1; } }
         public int HistoryCount { get { return history.Count; } }
