@@ -329,7 +329,7 @@ namespace LearningCenter
                 // deleteAlive must run before aliveid changes, because it removes the entry under
                 // the old id.
                 deleteAlive();
-                aliveid = WinContext.CurrentClass.ClassNo;
+                aliveid = WinContext.CurrentClass.ClassNo + "#" + WinContext.CurrentStudent.StudentNo;
                 updateAlive();
             }
             catch (Exception ex)

@@ -118,6 +118,7 @@ namespace LearningCenter
             {
                 MainForm m = new MainForm();
                 mr = m.ShowDialog();
+                m.Dispose();
 
             } while (mr == DialogResult.Retry);
         }        

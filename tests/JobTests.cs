@@ -156,5 +156,188 @@ namespace LearningCenter.Tests
                 Assert.False(App.Get(main, () => App.Timer(main, "tButtonAction").Enabled));
             }
         }
+
+        private static MainForm Reopened(MainForm main)
+        {
+            return App.WaitFor(() => Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f != main && f.Visible));
+        }
+
+        private static ToolStripButton TestButton(MainForm main)
+        {
+            return (ToolStripButton)App.Field(main, "btnTest");
+        }
+
+        private static void StartTest(MainForm main)
+        {
+            App.Until(() => App.Get(main, () => TestButton(main).Visible));
+            App.Post(main, () => TestButton(main).PerformClick());
+            TestStartForm start = App.Form<TestStartForm>();
+            App.Post(start, () => start.DialogResult = DialogResult.OK);
+        }
+
+        [Fact]
+        public void PaperTestRunsUnderCountdownAndIsSubmitted()
+        {
+            using (App app = new App())
+            {
+                MainForm main = app.Main("student6");
+                Learned(app, "student6", "Unit_1");
+                app.OpenUnit(main, "English_1", "Unit_1");
+                StartTest(main);
+                app.WaitLog("GET /LearningCenter/Course/English_1/Unit_1/Test/P1/Index.htm");
+                App.Until(() => App.Get(main, () => App.Timer(main, "tTesting").Enabled && App.Browser(main).Document != null));
+                Assert.False(App.Get(main, () => ((MenuStrip)App.Field(main, "SysMenu")).Enabled));
+                App.Until(() => App.Text(main, "lblLearnTime") == "时间: 00:02 / 01:00");
+                App.Post(main, () => main.Close());
+                Assert.Equal("现在无法退出系统", App.Message());
+                App.Post(main, () => ((ToolStripButton)App.Field(main, "btnSubmitTest")).PerformClick());
+                Assert.Equal("确定提交试卷？", App.Message(DialogResult.Yes));
+                app.WaitLog("SubmitAnswer(\"" + app.Token + "\", \"C2026A\", \"English_1\", \"Unit_1\", \"P1\", \"Q1=B;Q2=A;Q3=D\"");
+                MainForm next = Reopened(main);
+                app.OpenUnit(next, "English_1", "Unit_1");
+                app.WaitLog("UnitTestDone(\"" + app.Token + "\", \"C2026A\", \"English_1\", \"Unit_1\") => True");
+                Assert.False(App.Get(next, () => TestButton(next).Visible));
+            }
+        }
+
+        [Fact]
+        public void SwitchingClassMovesTheAliveEntryAndReopensTheWindow()
+        {
+            using (App app = new App())
+            {
+                MainForm main = app.Main("student8");
+                App.Post(main, () => MenuHelper.GetMenuItem(MenuHelper.MENU_CLASS).DropDownItems["C2026B"].PerformClick());
+                app.WaitLog("SwitchCourse(\"" + app.Token + "\", \"C2026B\")");
+                MainForm next = Reopened(main);
+                App.Until(() => App.Text(next, "lblClass") == "当前班级: 2026级 英语二班");
+                Assert.Contains("deleteAlive(\"C2026A#S008\")", app.Log);
+                app.WaitLog("updateAlive(\"C2026B#S008\")");
+                Assert.DoesNotContain("updateAlive(\"C2026B\")", app.Log);
+                Assert.False(App.Timer(main, "tTimer").Enabled);
+            }
+        }
+
+        [DllImport("libX11")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+
+        [DllImport("libX11")]
+        private static extern int XSetInputFocus(IntPtr display, IntPtr window, int revertTo, IntPtr time);
+
+        [DllImport("libX11")]
+        private static extern int XCloseDisplay(IntPtr display);
+
+        [DllImport("libX11")]
+        private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+
+        [DllImport("libX11")]
+        private static extern IntPtr XDefaultRootWindow(IntPtr display);
+
+        [DllImport("libX11")]
+        private static extern int XChangeProperty(IntPtr display, IntPtr window, IntPtr property, IntPtr type, int format, int mode, ref IntPtr data, int count);
+
+        /// <summary>Makes the window the active one, as a window manager does when the user clicks it.</summary>
+        private static void Focus(Form form)
+        {
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            IntPtr window = FindWindow(null, App.Get(form, () => form.Text));
+            XSetInputFocus(display, window, 1, IntPtr.Zero);
+            XChangeProperty(display, XDefaultRootWindow(display), XInternAtom(display, "_NET_ACTIVE_WINDOW", false), (IntPtr)33, 32, 0, ref window, 1);
+            XCloseDisplay(display);
+        }
+
+        [Fact]
+        public void IdlingOrLosingFocusClosesTheRecordAndComingBackReopensIt()
+        {
+            using (App app = new App())
+            {
+                MainForm main = app.Main("student1");
+                string opened = "AddStudentStutyTimeInfo(\"" + app.Token + "\", \"C2026A\", \"0\"";
+                string closed = "UpdateStudentStudyEndTime(\"" + app.Token + "\"";
+                WinContext.AFKTime = 2;
+                Assert.Equal("您目前处于暂离状态，点击确定继续学习", App.Message());
+                WinContext.AFKTime = 600;
+                Assert.Contains(closed, app.Log);
+                App.Until(() => app.Count(opened) >= 2);
+                Form other = null;
+                App.Do(main, () => { other = new Form { Text = "other" }; other.Show(); });
+                Focus(main);
+                System.Threading.Thread.Sleep(1000);
+                int closes = app.Count(closed), opens = app.Count(opened);
+                Focus(other);
+                App.Until(() => app.Count(closed) > closes);
+                Focus(main);
+                App.Until(() => app.Count(opened) > opens);
+            }
+        }
+
+        [Fact]
+        public void ExitAsksAndThenUploadsClosesAndLogsOut()
+        {
+            using (App app = new App())
+            {
+                MainForm main = app.Main("student1");
+                App.Post(main, () => MenuHelper.GetMenuItem(MenuHelper.MENU_EXIT).PerformClick());
+                Assert.Equal("确认退出系统？", App.Message(DialogResult.No));
+                System.Threading.Thread.Sleep(500);
+                Assert.True(App.Get(main, () => main.Visible));
+                App.Post(main, () => MenuHelper.GetMenuItem(MenuHelper.MENU_EXIT).PerformClick());
+                Assert.Equal("确认退出系统？", App.Message(DialogResult.Yes));
+                string log = app.WaitLog("UserLogout(\"" + app.Token + "\")");
+                Assert.Matches("UpdateStudentStudyEndTime[^\n]*\n(.*\n)*UploadClientLog[^\n]*\n(.*\n)*deleteAlive\\(\"C2026A#S001\"\\)", log);
+                Assert.True(app.Ended);
+            }
+        }
+
+        [Fact]
+        public void LoginElsewhereEndsTheProgramWithoutTheExitPrompt()
+        {
+            using (App app = new App())
+            {
+                MainForm main = app.Main("student9");
+                using (CommonService service = new CommonService())
+                    service.UserLogin("student9", "pass9");
+                App.Do(main, () => App.Timer(main, "tInfoUploader").Interval = 500);
+                Assert.Equal("您的帐号在其他机器上登录", App.Message());
+                Assert.True(app.Ended);
+                Assert.DoesNotContain("UserLogout", app.Log);
+            }
+        }
+
+        [DllImport("libc")]
+        private static extern int dup(int fd);
+
+        [DllImport("libc")]
+        private static extern int dup2(int fd, int fd2);
+
+        [DllImport("libc")]
+        private static extern int open(string path, int flags, int mode);
+
+        [DllImport("libc")]
+        private static extern int close(int fd);
+
+        [Fact]
+        public void MachineTestStartsTheClientWithItsArguments()
+        {
+            using (App app = new App())
+            {
+                MainForm main = app.Main("student5");
+                app.OpenUnit(main, "English_1", "Unit_2");
+                string output = Path.GetTempFileName();
+                int stdout = dup(1), file = open(output, 577, 420);
+                dup2(file, 1);
+                try
+                {
+                    StartTest(main);
+                    App.Until(() => app.Count("AddStudentStutyTimeInfo(\"" + app.Token + "\", \"C2026A\", \"1\", \"English_1\", \"Unit_2\")") == 2);
+                }
+                finally
+                {
+                    dup2(stdout, 1);
+                    close(file);
+                }
+                Assert.Contains("TestClient \"unittest\" \"http://127.0.0.1:18080/\" \"student5\" \"S005\" \"Course/English_1/Unit_2/Test/M2\" \"C2026A\"", File.ReadAllText(output));
+                Assert.True(App.Get(main, () => ((MenuStrip)App.Field(main, "SysMenu")).Enabled));
+            }
+        }
     }
 }
