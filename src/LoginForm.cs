@@ -22,7 +22,7 @@ namespace LearningCenter
             InitializeComponent();
         }
 
-        private void LoginForm_Load(object sender, EventArgs e)
+        private void LoginForm_Shown(object sender, EventArgs e)
         {
             // 网页登录时用票据取得用户，不需要密码
             if (WinContext.WebLogin_ST != null && WinContext.WebLogin_ST != string.Empty)
@@ -146,7 +146,7 @@ namespace LearningCenter
             this.Name = "LoginForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "新理念大学英语学习大厅";
-            this.Load += new System.EventHandler(this.LoginForm_Load);
+            this.Shown += new System.EventHandler(this.LoginForm_Shown);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

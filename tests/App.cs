@@ -19,6 +19,9 @@ namespace LearningCenter.Tests
     class App : IDisposable
     {
         private readonly Thread thread;
+
+        [System.Runtime.InteropServices.DllImport("User32.dll")]
+        private static extern IntPtr FindWindow(string className, string windowName);
         private readonly long logStart;
         private static readonly string LogPath = Environment.GetEnvironmentVariable("LC_SERVER_LOG");
 
@@ -37,6 +40,9 @@ namespace LearningCenter.Tests
             WinContext.CurrentTestType = "paper";
             WinContext.WebLogin_ST = webTicket;
             Properties.Settings.Default["NPTest_Client_Root"] = "TestClient/";
+            // A start that ended leaves its window hiding in Mono's unflushed X queue; one pump sends it.
+            Application.DoEvents();
+            Until(() => FindWindow(null, "新理念大学英语学习大厅") == IntPtr.Zero);
             thread = new Thread(() => typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new string[0] }));
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();

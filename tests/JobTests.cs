@@ -150,6 +150,7 @@ namespace LearningCenter.Tests
                 App.Until(() => App.Get(main, () => button.Visible && App.Timer(main, "tButtonAction").Enabled));
                 App.Until(() => App.Get(main, () => !App.Timer(main, "tButtonAction").Enabled));
                 app.OpenUnit(main, "Placement_Test", "Unit_1");
+                Assert.Contains("GET /LearningCenter/Course/Placement_Test/Unit_1/Test/Index.htm", app.Log);
                 App.Until(() => App.Get(main, () => !button.Visible));
                 app.OpenUnit(main, "English_1", "Unit_1");
                 App.Until(() => App.Get(main, () => button.Visible));

@@ -1,5 +1,5 @@
 /* Stand-in for the four User32.dll calls of Program.Main, on the X display ($DISPLAY):
- * FindWindow(NULL, title) finds a top-level window by its title, ShowWindowAsync maps it,
+ * FindWindow(NULL, title) finds a shown top-level window by its title, ShowWindowAsync maps it,
  * SetForegroundWindow raises it and PostMessage(WM_CLOSE) asks it to close. Built as libUser32.so. */
 #include <X11/Xlib.h>
 #include <X11/Xatom.h>
@@ -16,6 +16,8 @@ static Display *display(void)
 
 static int has_title(Display *dpy, Window w, const char *title)
 {
+    XWindowAttributes attributes;
+    if (!XGetWindowAttributes(dpy, w, &attributes) || attributes.map_state != IsViewable) return 0;
     Atom utf8 = XInternAtom(dpy, "UTF8_STRING", False), type;
     int format, found = 0;
     unsigned long n, after;
