@@ -181,6 +181,16 @@ namespace LearningCenter.Tests
             Until(() => Get(main, () => Browser(main).Document != null && Browser(main).Url.AbsolutePath.Contains("/" + material + "/" + unit + "/")));
         }
 
+        /// <summary>Waits for the test button, clicks it and confirms the start.</summary>
+        public static void StartTest(MainForm main)
+        {
+            ToolStripButton button = (ToolStripButton)Field(main, "btnTest");
+            Until(() => Get(main, () => button.Visible));
+            Post(main, () => button.PerformClick());
+            TestStartForm start = Form<TestStartForm>();
+            Post(start, () => start.DialogResult = DialogResult.OK);
+        }
+
         public static string Text(MainForm main, string item)
         {
             return Get(main, () => ((ToolStripItem)Field(main, item)).Text);

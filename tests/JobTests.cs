@@ -168,14 +168,6 @@ namespace LearningCenter.Tests
             return (ToolStripButton)App.Field(main, "btnTest");
         }
 
-        private static void StartTest(MainForm main)
-        {
-            App.Until(() => App.Get(main, () => TestButton(main).Visible));
-            App.Post(main, () => TestButton(main).PerformClick());
-            TestStartForm start = App.Form<TestStartForm>();
-            App.Post(start, () => start.DialogResult = DialogResult.OK);
-        }
-
         [Fact]
         public void PaperTestRunsUnderCountdownAndIsSubmitted()
         {
@@ -184,7 +176,7 @@ namespace LearningCenter.Tests
                 MainForm main = app.Main("student6");
                 Learned(app, "student6", "Unit_1");
                 app.OpenUnit(main, "English_1", "Unit_1");
-                StartTest(main);
+                App.StartTest(main);
                 app.WaitLog("GET /LearningCenter/Course/English_1/Unit_1/Test/P1/Index.htm");
                 App.Until(() => App.Get(main, () => App.Timer(main, "tTesting").Enabled && App.Browser(main).Document != null));
                 Assert.False(App.Get(main, () => ((MenuStrip)App.Field(main, "SysMenu")).Enabled));
@@ -328,7 +320,7 @@ namespace LearningCenter.Tests
                 dup2(file, 1);
                 try
                 {
-                    StartTest(main);
+                    App.StartTest(main);
                     App.Until(() => app.Count("AddStudentStutyTimeInfo(\"" + app.Token + "\", \"C2026A\", \"1\", \"English_1\", \"Unit_2\")") == 2);
                 }
                 finally

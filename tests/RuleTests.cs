@@ -109,10 +109,7 @@ namespace LearningCenter.Tests
                 MainForm main = app.Main("student7");
                 WinContext.OpenTest = "true";
                 app.OpenUnit(main, "English_1", "Unit_1");
-                App.Until(() => App.Get(main, () => ((ToolStripButton)App.Field(main, "btnTest")).Visible));
-                App.Post(main, () => ((ToolStripButton)App.Field(main, "btnTest")).PerformClick());
-                TestStartForm start = App.Form<TestStartForm>();
-                App.Post(start, () => start.DialogResult = DialogResult.OK);
+                App.StartTest(main);
                 App.Until(() => App.Get(main, () => App.Timer(main, "tTesting").Enabled && App.Browser(main).Document != null));
                 App.Do(main, () => typeof(MainForm).GetField("TestTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main, 59));
                 Assert.Equal("考试时间已到，提交试卷", App.Message());
