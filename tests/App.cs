@@ -21,11 +21,11 @@ namespace LearningCenter.Tests
         private readonly Thread thread;
 
         [System.Runtime.InteropServices.DllImport("User32.dll")]
-        private static extern IntPtr FindWindow(string className, string windowName);
+        internal static extern IntPtr FindWindow(string className, string windowName);
         private readonly long logStart;
         private static readonly string LogPath = Environment.GetEnvironmentVariable("LC_SERVER_LOG");
 
-        public App(string webTicket = null)
+        public App()
         {
             logStart = LogLength;
             foreach (Type t in new[] { typeof(LearnInfo), typeof(AssistLearnInfo), typeof(UnitSetup) })
@@ -38,7 +38,7 @@ namespace LearningCenter.Tests
             WinContext.CurrentAssistLearnInfo = null;
             WinContext.CurrentUnitSetup = null;
             WinContext.CurrentTestType = "paper";
-            WinContext.WebLogin_ST = webTicket;
+            WinContext.WebLogin_ST = null;
             Properties.Settings.Default["NPTest_Client_Root"] = "TestClient/";
             // A start that ended leaves its window hiding in Mono's unflushed X queue; one pump sends it.
             Application.DoEvents();

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 using LearningCenter.CommonSvr;
@@ -29,16 +30,31 @@ namespace LearningCenter.Tests
         }
 
         [Fact]
-        public void WebLoginTicketLogsInWithoutPassword()
+        public void WebLaunchLogsInWithItsTicketAndClosesTheBrowserWindow()
         {
             string ticket;
             using (CommonService service = new CommonService())
                 ticket = service.UserLogin("student2", "pass2").SessionToken;
-            using (App app = new App(ticket))
+            string title = ticket + " - Microsoft Internet Explorer";
+            using (Process browser = Process.Start("xmessage", "-title \"" + title + "\" hi"))
             {
-                MainForm main = App.Form<MainForm>();
-                App.Until(() => App.Text(main, "lblAccount") == "当前帐户: 李四");
-                Assert.Contains("GetUserInfo(\"" + ticket + "\")", app.Log);
+                App.Until(() => App.FindWindow(null, title) != IntPtr.Zero);
+                Environment.SetEnvironmentVariable("ACTIVATION_URI", "http://127.0.0.1:18080/LearningCenter/LearningCenter.application?st=" + ticket);
+                try
+                {
+                    using (App app = new App())
+                    {
+                        MainForm main = App.Form<MainForm>();
+                        App.Until(() => App.Text(main, "lblAccount") == "当前帐户: 李四");
+                        Assert.Contains("GetUserInfo(\"" + ticket + "\")", app.Log);
+                        Assert.True(browser.WaitForExit(10000));
+                    }
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("ACTIVATION_URI", null);
+                    if (!browser.HasExited) browser.Kill();
+                }
             }
         }
 

@@ -1,4 +1,6 @@
-// Stand-in for ClickOnce's ApplicationDeployment (Mono has no ClickOnce): nothing is network-deployed here.
+// Stand-in for ClickOnce's ApplicationDeployment (Mono has no ClickOnce). The launcher hands the program
+// the address it was launched from: a start with ACTIVATION_URI set is a network-deployed web launch from
+// that address; without it, nothing is network-deployed.
 using System;
 
 namespace System.Deployment.Application
@@ -7,17 +9,21 @@ namespace System.Deployment.Application
     {
         public static bool IsNetworkDeployed
         {
-            get { return false; }
+            get { return !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ACTIVATION_URI")); }
         }
 
         public static ApplicationDeployment CurrentDeployment
         {
-            get { throw new InvalidOperationException("Application identity is not set."); }
+            get
+            {
+                if (!IsNetworkDeployed) throw new InvalidOperationException("Application identity is not set.");
+                return new ApplicationDeployment();
+            }
         }
 
         public Uri ActivationUri
         {
-            get { return null; }
+            get { return new Uri(Environment.GetEnvironmentVariable("ACTIVATION_URI")); }
         }
     }
 }

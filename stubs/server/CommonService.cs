@@ -1,4 +1,4 @@
-// Stand-in for the real server's CommonService web service (shared/service.md): the real work on
+// Stand-in for the real server's CommonService web service: the real work on
 // in-memory state that starts from data.xml. Every call writes one line: method, arguments, result.
 using System;
 using System.Collections.Generic;
