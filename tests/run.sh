@@ -10,7 +10,9 @@ Xvfb :97 -screen 0 1280x900x24 >/dev/null 2>&1 & XVFB=$!
 (cd server && exec mono bin/Server.exe 18080 >> "$LC_SERVER_LOG" 2>&1) & SERVER=$!
 for i in $(seq 100); do curl -s -o /dev/null http://127.0.0.1:18080/LearningCenter/ && break; sleep 0.2; done
 rm -f results.xml
-mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" LearningCenter.Tests.dll -noshadow -xml results.xml "$@"
+# The runner runs from out/ without its own AppDomain, so it loads the stand-ins there and no unload can hang it.
+cp "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/{xunit.console.exe*,xunit.runner.*.dll} .
+mono xunit.console.exe LearningCenter.Tests.dll -noshadow -noappdomain -xml results.xml "$@"
 RC=$?
 [ -f results.xml ] && sed -n 's/.*<assembly [^>]*passed="\([0-9]*\)" failed="\([0-9]*\)".*/\1 passed, \2 failed/p' results.xml
 kill $SERVER $XVFB
