@@ -146,10 +146,12 @@ namespace LearningCenter
                 null,
                 null
             };
-            RegistryKey k1 = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion");
-            RegistryKey k2 = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Internet Explorer");
-            data[5] = k1.GetValue("ProductName").ToString();
-            data[6] = k2.GetValue("Version").ToString();
+            using (RegistryKey k1 = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion"))
+            using (RegistryKey k2 = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Internet Explorer"))
+            {
+                data[5] = k1.GetValue("ProductName").ToString();
+                data[6] = k2.GetValue("Version").ToString();
+            }
 
             // The report is sent on its own thread, so a script error does not wait on the
             // service. sendError discards any failure.
@@ -315,7 +317,9 @@ namespace LearningCenter
             WinContext.LogClientMessage("点击菜单: " + mnu.Text + "[" + mnu.Name + "]");
 
             // Current learning data is flushed before switching, while it still belongs to the old
-            // class.
+            // class. The timer is stopped first, as in miLearnUnit, because a tick reads the
+            // objects that updateAndEndInfo clears, and it stays off if the switch fails.
+            tTimer.Enabled = false;
             updateAndEndInfo();
             string className = mnu.Name;
             try
@@ -904,7 +908,9 @@ namespace LearningCenter
         {
             WinContext.PrevTime = DateTime.Now;
             tTimer.Enabled = PreActivate;
-            tInfoUploader.Enabled = true;
+            // Uploads stay off without a graded class and while a test runs, as the constructor
+            // and btnTest_Click set them.
+            tInfoUploader.Enabled = WinContext.AllowClose != WinContext.AllowCloseType.False && WinContext.CurrentClass != null && WinContext.CurrentClass.GradeName != null;
             if (PreActivate && !WinContext.FormCloseWithoutCheck)
             {
                 if (WinContext.CurrentStatType == 1 && WinContext.CurrentLearnInfo != null)
@@ -1035,7 +1041,7 @@ namespace LearningCenter
                 if (WinContext.CurrentTestType == "machine")
                 {
                     string testClientRoot = Properties.Settings.Default.NPTest_Client_Root;
-                    if (!File.Exists(testClientRoot + "TestClient.exe"))
+                    if (!File.Exists(Path.Combine(testClientRoot, "TestClient.exe")))
                     {
                         System.Windows.Forms.MessageBox.Show("机考客户端不存在");
                         return;
@@ -1136,6 +1142,9 @@ namespace LearningCenter
                 // waited on a dialog, this handler stops without re-enabling menus a second time.
                 if (!tTesting.Enabled) return;
             } while (result == DialogResult.Retry);
+            // Cancel after a failed submission keeps the test open, so the answers can be
+            // submitted again.
+            if (result == DialogResult.Cancel) return;
 
             EnableMenu();
 
@@ -1204,7 +1213,7 @@ namespace LearningCenter
                 // that the paper was already submitted here.
                 tTesting.Enabled = false;
                 System.Windows.Forms.MessageBox.Show("考试时间已到，提交试卷", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                DialogResult result = DialogResult.Cancel;
+                DialogResult result = DialogResult.OK;
                 do
                 {
                     try
@@ -1223,6 +1232,13 @@ namespace LearningCenter
                         result = System.Windows.Forms.MessageBox.Show(ex.Message, this.Text, MessageBoxButtons.RetryCancel);
                     }
                 } while (result == DialogResult.Retry);
+                // Cancel after a failed submission restarts the countdown, whose next tick
+                // submits again, so the answers are not lost.
+                if (result == DialogResult.Cancel)
+                {
+                    tTesting.Enabled = true;
+                    return;
+                }
 
                 EnableMenu();
 
@@ -1285,9 +1301,9 @@ namespace LearningCenter
                     commonSvr.updateAlive(aliveid);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                throw;
+                WinContext.LogClientError(ex);
             }
         }
 

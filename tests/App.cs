@@ -24,6 +24,7 @@ namespace LearningCenter.Tests
         internal static extern IntPtr FindWindow(string className, string windowName);
         private readonly long logStart;
         private static readonly string LogPath = Environment.GetEnvironmentVariable("LC_SERVER_LOG");
+        private static readonly string ServiceUrl = Properties.Settings.Default.LearningCenter_CommonSvr_CommonService;
 
         public App()
         {
@@ -40,12 +41,19 @@ namespace LearningCenter.Tests
             WinContext.CurrentTestType = "paper";
             WinContext.WebLogin_ST = null;
             Properties.Settings.Default["NPTest_Client_Root"] = "TestClient/";
+            Network(true);
             // A start that ended leaves its window hiding in Mono's unflushed X queue; one pump sends it.
             Application.DoEvents();
             Until(() => FindWindow(null, "新理念大学英语学习大厅") == IntPtr.Zero);
             thread = new Thread(() => typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new string[0] }));
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
+        }
+
+        /// <summary>Points the service address at a closed port, as a network failure does, or back at the server.</summary>
+        public static void Network(bool up)
+        {
+            Properties.Settings.Default["LearningCenter_CommonSvr_CommonService"] = up ? ServiceUrl : "http://127.0.0.1:1/LearningCenter/CommonService.asmx";
         }
 
         public string Token { get { return WinContext.CurrentUser.SessionToken; } }

@@ -53,6 +53,11 @@ namespace LearningCenter.Tests
                 App.Until(() => App.Get(main, () => App.Browser(main).Url.ToString()).EndsWith("clientlogin.aspx?st=" + app.Token));
                 App.Do(main, () => App.Timer(main, "tAlive").Interval = 300);
                 App.Until(() => app.Count("updateAlive(\"C2026A#S001\")") >= 2);
+                App.Network(false);
+                System.Threading.Thread.Sleep(1000);
+                App.Network(true);
+                int alive = app.Count("updateAlive(\"C2026A#S001\")");
+                App.Until(() => app.Count("updateAlive(\"C2026A#S001\")") > alive);
             }
         }
 
@@ -183,6 +188,12 @@ namespace LearningCenter.Tests
                 App.Until(() => App.Text(main, "lblLearnTime") == "时间: 00:02 / 01:00");
                 App.Post(main, () => main.Close());
                 Assert.Equal("现在无法退出系统", App.Message());
+                App.Network(false);
+                App.Post(main, () => ((ToolStripButton)App.Field(main, "btnSubmitTest")).PerformClick());
+                Assert.Equal("确定提交试卷？", App.Message(DialogResult.Yes));
+                Assert.Equal("网络链接故障，导致试卷无法提交", App.Message(DialogResult.Cancel));
+                App.Network(true);
+                Assert.True(App.Get(main, () => App.Timer(main, "tTesting").Enabled && !((MenuStrip)App.Field(main, "SysMenu")).Enabled));
                 App.Post(main, () => ((ToolStripButton)App.Field(main, "btnSubmitTest")).PerformClick());
                 Assert.Equal("确定提交试卷？", App.Message(DialogResult.Yes));
                 app.WaitLog("SubmitAnswer(\"" + app.Token + "\", \"C2026A\", \"English_1\", \"Unit_1\", \"P1\", \"Q1=B;Q2=A;Q3=D\"");
@@ -199,6 +210,12 @@ namespace LearningCenter.Tests
             using (App app = new App())
             {
                 MainForm main = app.Main("student8");
+                app.OpenUnit(main, "English_1", "Unit_1");
+                App.Network(false);
+                App.Post(main, () => MenuHelper.GetMenuItem(MenuHelper.MENU_CLASS).DropDownItems["C2026B"].PerformClick());
+                App.Until(() => WinContext.CurrentLearnInfo == null);
+                System.Threading.Thread.Sleep(1500);
+                App.Network(true);
                 App.Post(main, () => MenuHelper.GetMenuItem(MenuHelper.MENU_CLASS).DropDownItems["C2026B"].PerformClick());
                 app.WaitLog("SwitchCourse(\"" + app.Token + "\", \"C2026B\")");
                 MainForm next = Reopened(main);

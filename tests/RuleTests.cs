@@ -127,9 +127,13 @@ namespace LearningCenter.Tests
                 app.OpenUnit(main, "English_1", "Unit_1");
                 App.StartTest(main);
                 App.Until(() => App.Get(main, () => App.Timer(main, "tTesting").Enabled && App.Browser(main).Document != null));
+                App.Network(false);
                 App.Do(main, () => typeof(MainForm).GetField("TestTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(main, 59));
                 Assert.Equal("考试时间已到，提交试卷", App.Message());
-                app.WaitLog("SubmitAnswer(\"" + app.Token + "\", \"C2026A\", \"English_1\", \"Unit_1\", \"P1\", \"Q1=B;Q2=A;Q3=D\", \"61\")");
+                Assert.Equal("网络链接故障，导致试卷无法提交", App.Message(DialogResult.Cancel));
+                App.Network(true);
+                Assert.Equal("考试时间已到，提交试卷", App.Message());
+                app.WaitLog("SubmitAnswer(\"" + app.Token + "\", \"C2026A\", \"English_1\", \"Unit_1\", \"P1\", \"Q1=B;Q2=A;Q3=D\", \"62\")");
                 App.WaitFor(() => Application.OpenForms.OfType<MainForm>().FirstOrDefault(f => f != main && f.Visible));
             }
         }
