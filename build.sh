@@ -12,5 +12,3 @@ dotnet build stubs/server -c Release -o "$OUT/server/bin" -nologo -v q -clp:Erro
 [ -f "$OUT/jint.dll" ] && mv "$OUT/jint.dll" "$OUT/Jint.dll"
 cp stubs/server/CommonService.asmx stubs/server/Web.config stubs/server/data.xml "$OUT/server/"
 gcc -shared -fPIC -o "$OUT/libUser32.so" stubs/User32/User32.c -lX11
-# PostMessage is imported from "user32.dll " (trailing space), which Mono looks up first beside the program.
-ln -sf libUser32.so "$OUT/user32.dll "

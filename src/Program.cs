@@ -31,7 +31,7 @@ namespace LearningCenter
         //wMsg:要发送的消息id  
         //wParam:消息指定的附加信息。  
         //lParam:消息指定的附加信息。  
-        [DllImport("user32.dll ", CharSet = CharSet.Unicode)]
+        [DllImport("User32.dll", CharSet = CharSet.Unicode)]
         public static extern IntPtr PostMessage(IntPtr hwnd, int wMsg, IntPtr wParam, string lParam);
         /// <summary>
         /// 应用程序的主入口点。
