@@ -68,7 +68,7 @@ namespace LearningCenter
                 // uploaded.
                 if (WinContext.CurrentClass == null || (WinContext.CurrentClass != null && WinContext.CurrentClass.GradeName == null))
                 {
-                    MenuHelper.RemoveMenuAfterSeperator(MenuHelper.MENU_ASSIST);
+                    MenuHelper.RemoveMenuAfterSeparator(MenuHelper.MENU_ASSIST);
                     tAlive.Enabled = false;
                     tTimer.Enabled = false;
                     tInfoUploader.Enabled = false;
@@ -599,7 +599,7 @@ namespace LearningCenter
             // SubmitAnswer sends.
             if (WinContext.CurrentUnitSetup != null && !WinContext.CurrentUnitSetup.Equals(btnTest.Tag))
             {
-                falshCnt = 1;
+                flashCnt = 1;
                 btnTest.Tag = WinContext.CurrentUnitSetup;
                 tButtonAction.Enabled = true;
             }
@@ -608,15 +608,15 @@ namespace LearningCenter
         private void tButtonAction_Tick(object sender, EventArgs e)
         {
             // Each tick alternates between a random dark colour (each channel below 128, so white
-            // text stays readable) and the default colour. falshCnt starts at 1 and counts
+            // text stays readable) and the default colour. flashCnt starts at 1 and counts
             // restores, so the flashing stops after 10 restores: 20 ticks, about 10 seconds at 500
             // ms.
             if (btnTest.BackColor != SystemColors.Control)
             {
                 btnTest.BackColor = SystemColors.Control;
                 btnTest.ForeColor = SystemColors.ControlText;
-                falshCnt++;
-                if (falshCnt > 10)
+                flashCnt++;
+                if (flashCnt > 10)
                 {
                     tButtonAction.Enabled = false;
                 }
@@ -1277,7 +1277,7 @@ namespace LearningCenter
             PointTime = 0;
         }
         //client alive
-        int falshCnt;
+        int flashCnt;
 
         private void tAlive_Tick(object sender, EventArgs e)
         {        

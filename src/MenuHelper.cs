@@ -149,7 +149,7 @@ namespace LearningCenter
             }
         }
 
-        public static void RemoveMenuAfterSeperator(Guid id)
+        public static void RemoveMenuAfterSeparator(Guid id)
         {
             ToolStripItemCollection items = GetMenuItem(id).DropDownItems;
             for (int i = 0; i < items.Count; i++)

@@ -22,7 +22,7 @@ namespace LearningCenter
             False,
             Exit
         }
-        private static AllowCloseType __allowClose = AllowCloseType.True;
+        private static AllowCloseType _allowClose = AllowCloseType.True;
 
         private static LearnInfo _currentLearnInfo = null;
         private static AssistLearnInfo _currentAssistLearnInfo = null;
@@ -266,8 +266,8 @@ namespace LearningCenter
         /// </summary>
         public static AllowCloseType AllowClose
         {
-            get { return __allowClose; }
-            set { WinContext.__allowClose = value; }
+            get { return _allowClose; }
+            set { WinContext._allowClose = value; }
         }
 
         public static string CurrentTestType = "paper";
@@ -436,9 +436,9 @@ namespace LearningCenter
 		{
 			XmlDocument doc = new XmlDocument();
 			doc.LoadXml(LearnInfoXml);
-			XmlNodeList xnExerciseList = doc.SelectNodes("//learninfo");
+			XmlNodeList xnLearnInfoList = doc.SelectNodes("//learninfo");
 			LearnInfo learnInfo;
-			foreach (XmlElement xe in xnExerciseList)
+			foreach (XmlElement xe in xnLearnInfoList)
 			{
 				learnInfo = new LearnInfo();
 				learnInfo.Account = xe.Attributes["account"].Value;
@@ -457,9 +457,9 @@ namespace LearningCenter
         {
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(AssistLearnInfoXml);
-            XmlNodeList xnExerciseList = doc.SelectNodes("//learninfo");
+            XmlNodeList xnLearnInfoList = doc.SelectNodes("//learninfo");
             AssistLearnInfo learnInfo;
-            foreach (XmlElement xe in xnExerciseList)
+            foreach (XmlElement xe in xnLearnInfoList)
             {
                 learnInfo = new AssistLearnInfo();
                 learnInfo.Account = xe.Attributes["account"].Value;
@@ -638,17 +638,17 @@ namespace LearningCenter
             // ignored, and the client is closed on both paths.
             string message = SchoolName + "-" + USBKey + "-"+macaddress;
             byte[] data=Encoding.Unicode.GetBytes(message);
-            UdpClient updClient = new UdpClient();
+            UdpClient udpClient = new UdpClient();
             try
             {
-                updClient.Connect(LoginDataServer, LoginDataServerPort);
+                udpClient.Connect(LoginDataServer, LoginDataServerPort);
 
-                updClient.Send(data, data.Length);
-                updClient.Close();
+                udpClient.Send(data, data.Length);
+                udpClient.Close();
             }
             catch
             {
-                updClient.Close();
+                udpClient.Close();
             }
         }
 
