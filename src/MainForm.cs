@@ -85,7 +85,7 @@ namespace LearningCenter
                             WinContext.CurrentStudyTimeInfoID = commonSvr.AddStudentStutyTimeInfo(
                                         WinContext.CurrentUser.SessionToken,
                                         WinContext.CurrentClass.ClassNo,
-                                        WinContext.CurrentStatType,
+                                        (int)WinContext.CurrentStatType,
                                         string.Empty,
                                         string.Empty
                                     );
@@ -261,12 +261,12 @@ namespace LearningCenter
 
             SysBrowser.Url = url;
             // The timer is stopped before updateAndEndInfo clears CurrentLearnInfo, because a tick
-            // in stat type 1 reads that object.
+            // in material study reads that object.
             tTimer.Enabled = false;
 
             updateAndEndInfo();
 
-            long studentStudyTimeInfoId = WinContext.ChangeStatTimeInfo(1, material, unitName);
+            long studentStudyTimeInfoId = WinContext.ChangeStatTimeInfo(WinContext.StatType.MaterialStudy, material, unitName);
             // ChangeStatTimeInfo signals failure with long.MinValue. In that case the timer stays
             // off.
             if (studentStudyTimeInfoId == long.MinValue) return;
@@ -300,7 +300,7 @@ namespace LearningCenter
 
             updateAndEndInfo();
 
-            long studentStudyTimeInfoId = WinContext.ChangeStatTimeInfo(2, string.Empty, string.Empty);
+            long studentStudyTimeInfoId = WinContext.ChangeStatTimeInfo(WinContext.StatType.AssistStudy, string.Empty, string.Empty);
             if (studentStudyTimeInfoId == long.MinValue) return;
 
             WinContext.CurrentAssistLearnInfo = AssistLearnInfo.GetAssistLearnInfo(WinContext.CurrentClass.ClassNo, material, animation);
@@ -349,11 +349,11 @@ namespace LearningCenter
                 return;
             }
 
-            long studentStudyTimeInfoId = WinContext.ChangeStatTimeInfo(0, string.Empty, string.Empty);
+            long studentStudyTimeInfoId = WinContext.ChangeStatTimeInfo(WinContext.StatType.LearningCenter, string.Empty, string.Empty);
             if (studentStudyTimeInfoId == long.MinValue) return; ;
 
-            // Retry closes the form without logging out. The open stat record was switched to type
-            // 0 first.
+            // Retry closes the form without logging out. The open stat record was switched to the
+            // learning center first.
             this.DialogResult = DialogResult.Retry;
         }
 
@@ -400,12 +400,12 @@ namespace LearningCenter
             SysBrowser.Url = new Uri(WinContext.ServerRoot, url);
 
             // Leaving a unit or resource for a server page closes the current record and starts a
-            // type 0 record.
-            if (WinContext.CurrentStatType != 0)
+            // learning center record.
+            if (WinContext.CurrentStatType != WinContext.StatType.LearningCenter)
             {
                 WinContext.UpdateStatTimeInfo();
                 updateAndEndInfo();
-                WinContext.ChangeStatTimeInfo(0, string.Empty, string.Empty);
+                WinContext.ChangeStatTimeInfo(WinContext.StatType.LearningCenter, string.Empty, string.Empty);
                 SetLearnTimeText();
             }
         }
@@ -488,7 +488,7 @@ namespace LearningCenter
                     }
                     WinContext.CurrentLearnInfo.StartTime = WinContext.GetServerCurrentTime();
 
-                    WinContext.ChangeStatTimeInfo(1, material, unit);
+                    WinContext.ChangeStatTimeInfo(WinContext.StatType.MaterialStudy, material, unit);
                     tTimer.Enabled = true;
                 }
                 WinContext.CurrentUnitSetup = UnitSetup.GetUnitSetup(classNo, material, unit);
@@ -519,19 +519,19 @@ namespace LearningCenter
             // are.
             if (tTesting.Enabled) return;
             bool show = true;
-            // GetTestControl state 2 leaves the decision to CanTestStart. State 1 depends on
+            // GetTestControl Manpower leaves the decision to CanTestStart. Timer depends on
             // OpenTest: "false" requires every related unit's CostTime to reach its LearnTime ×
             // 60, "close" hides the button, and any other value shows it. Every other state hides
             // it.
-            int state = WinContext.GetTestControl(WinContext.CurrentUnitSetup.ClassNo, WinContext.CurrentUnitSetup.CourseName, WinContext.CurrentUnitSetup.Name);
-            if (state == 2)
+            WinContext.TestControlType state = WinContext.GetTestControl(WinContext.CurrentUnitSetup.ClassNo, WinContext.CurrentUnitSetup.CourseName, WinContext.CurrentUnitSetup.Name);
+            if (state == WinContext.TestControlType.Manpower)
             {
                 if (!WinContext.CanTestStart(WinContext.CurrentUnitSetup.ClassNo, WinContext.CurrentUnitSetup.CourseName, WinContext.CurrentUnitSetup.Name))
                 {
                     show = false;
                 }
             }
-            else if (state == 1)
+            else if (state == WinContext.TestControlType.Timer)
             {
                 if (WinContext.OpenTest == "false")
                 {
@@ -631,7 +631,7 @@ namespace LearningCenter
 
         private void SysBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
-            if (WinContext.CurrentStatType == 1)
+            if (WinContext.CurrentStatType == WinContext.StatType.MaterialStudy)
             {
                 if (WinContext.CurrentLearnInfo == null || !e.Url.AbsoluteUri.ToLower().EndsWith("main.htm")) return;
                 LearnTime = WinContext.CurrentLearnInfo.CostTime;
@@ -644,13 +644,13 @@ namespace LearningCenter
                     SysBrowser.Document.InvokeScript("Load", new object[] { WinContext.CurrentLearnInfo.Comment });
                 }
             }
-            else if (WinContext.CurrentStatType == 2)
+            else if (WinContext.CurrentStatType == WinContext.StatType.AssistStudy)
             {
                 LearnTime = WinContext.CurrentAssistLearnInfo.CostTime;
             }
-            else if (WinContext.CurrentStatType == 3)
+            else if (WinContext.CurrentStatType == WinContext.StatType.Test)
             {
-                // Stat type 3 is not timed by the tick handler, so the display shows zero.
+                // The Test stat type is not timed by the tick handler, so the display shows zero.
                 LearnTime = 0;
             }
             SetLearnTimeText();
@@ -776,8 +776,8 @@ namespace LearningCenter
         private void newtTimer_Tick()
         {
             if (this.WindowState == FormWindowState.Minimized) return;
-            if (WinContext.CurrentStatType == 3) return;
-            if (WinContext.CurrentStatType == 1)
+            if (WinContext.CurrentStatType == WinContext.StatType.Test) return;
+            if (WinContext.CurrentStatType == WinContext.StatType.MaterialStudy)
             {
                 // LearnTime counts timer ticks at 1000 ms, not wall-clock time. It is also copied
                 // into CostTime on every tick so that uploads send the current value.
@@ -823,7 +823,7 @@ namespace LearningCenter
                     }
                 }
             }
-            else if (WinContext.CurrentStatType == 2)
+            else if (WinContext.CurrentStatType == WinContext.StatType.AssistStudy)
             {
                 LearnTime++;
 
@@ -833,7 +833,7 @@ namespace LearningCenter
 
             // PointTime counts one-second ticks without cursor movement. Keystrokes in the browser
             // also reset it (see SysBrowser_PreviewKeyDown). Ticks are skipped while minimized or
-            // in stat type 3, so no idle time builds up then.
+            // in the Test stat type, so no idle time builds up then.
             if (CurrentPoint != Cursor.Position)
             {
                 CurrentPoint = Cursor.Position;
@@ -866,12 +866,12 @@ namespace LearningCenter
                 tAlive.Enabled = true;
                 //start timer
 
-                if (WinContext.CurrentStatType == 1)
+                if (WinContext.CurrentStatType == WinContext.StatType.MaterialStudy)
                 {
                     WinContext.CurrentLearnInfo.StartTime = WinContext.GetServerCurrentTime();
                     WinContext.AddStatTimeInfo(WinContext.CurrentStatType, WinContext.CurrentLearnInfo.MaterialName, WinContext.CurrentLearnInfo.UnitName);
                 }
-                else if (WinContext.CurrentStatType == 2)
+                else if (WinContext.CurrentStatType == WinContext.StatType.AssistStudy)
                 {
                     WinContext.CurrentAssistLearnInfo.StartTime = WinContext.GetServerCurrentTime();
                     WinContext.AddStatTimeInfo(WinContext.CurrentStatType, WinContext.CurrentAssistLearnInfo.AssistName, WinContext.CurrentAssistLearnInfo.UnitName);
@@ -913,12 +913,12 @@ namespace LearningCenter
             tInfoUploader.Enabled = WinContext.AllowClose != WinContext.AllowCloseType.False && WinContext.CurrentClass != null && WinContext.CurrentClass.GradeName != null;
             if (PreActivate && !WinContext.FormCloseWithoutCheck)
             {
-                if (WinContext.CurrentStatType == 1 && WinContext.CurrentLearnInfo != null)
+                if (WinContext.CurrentStatType == WinContext.StatType.MaterialStudy && WinContext.CurrentLearnInfo != null)
                 {
                     WinContext.CurrentLearnInfo.StartTime = WinContext.GetServerCurrentTime();
                     WinContext.AddStatTimeInfo(WinContext.CurrentStatType, WinContext.CurrentLearnInfo.MaterialName, WinContext.CurrentLearnInfo.UnitName);
                 }
-                else if (WinContext.CurrentStatType == 2 && WinContext.CurrentAssistLearnInfo != null)
+                else if (WinContext.CurrentStatType == WinContext.StatType.AssistStudy && WinContext.CurrentAssistLearnInfo != null)
                 {
                     WinContext.CurrentAssistLearnInfo.StartTime = WinContext.GetServerCurrentTime();
                     WinContext.AddStatTimeInfo(WinContext.CurrentStatType, WinContext.CurrentAssistLearnInfo.AssistName, WinContext.CurrentAssistLearnInfo.UnitName);
@@ -1030,7 +1030,7 @@ namespace LearningCenter
                 return;
             }
 
-            if (WinContext.CurrentStatType == 1 && WinContext.CurrentStudyTimeInfoID != -1)
+            if (WinContext.CurrentStatType == WinContext.StatType.MaterialStudy && WinContext.CurrentStudyTimeInfoID != -1)
             {
                 long studentStudyTimeInfoId = WinContext.UpdateStatTimeInfo();
                 if (studentStudyTimeInfoId == long.MinValue) return;
@@ -1094,7 +1094,7 @@ namespace LearningCenter
                     Activate();
                     EnableMenu();
                     InitTestButton();
-                    WinContext.AddStatTimeInfo(1, WinContext.CurrentLearnInfo.MaterialName, unitname);
+                    WinContext.AddStatTimeInfo(WinContext.StatType.MaterialStudy, WinContext.CurrentLearnInfo.MaterialName, unitname);
                     tInfoUploader.Enabled = true;
                     tTimer.Enabled = true;
                     SysBrowser.Refresh();
@@ -1150,7 +1150,7 @@ namespace LearningCenter
 
             tTesting.Enabled = false;
             this.DialogResult = DialogResult.Retry;
-            WinContext.AddStatTimeInfo(0, string.Empty, string.Empty);
+            WinContext.AddStatTimeInfo(WinContext.StatType.LearningCenter, string.Empty, string.Empty);
         }
 
         private void SubmitAnswer()

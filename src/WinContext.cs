@@ -492,8 +492,8 @@ namespace LearningCenter
         /// call fails.
         /// </summary>
         public static long CurrentStudyTimeInfoID = -1;
-        public static int CurrentStatType = 0;
-        internal static long AddStatTimeInfo(int stattype,string materialName,string unitName)
+        public static StatType CurrentStatType = StatType.LearningCenter;
+        internal static long AddStatTimeInfo(StatType stattype,string materialName,string unitName)
         {
             using (CommonSvr.CommonService service = new CommonSvr.CommonService())
             {
@@ -503,7 +503,7 @@ namespace LearningCenter
                     // A record is opened only for classes that have a grade name; otherwise the ID
                     // stays -1 and later updates are skipped.
                     if (CurrentClass.GradeName != null)
-                        CurrentStudyTimeInfoID = service.AddStudentStutyTimeInfo(WinContext.CurrentUser.SessionToken, CurrentClass.ClassNo, CurrentStatType, materialName, unitName);
+                        CurrentStudyTimeInfoID = service.AddStudentStutyTimeInfo(WinContext.CurrentUser.SessionToken, CurrentClass.ClassNo, (int)CurrentStatType, materialName, unitName);
                     else CurrentStudyTimeInfoID = -1;
                     return CurrentStudyTimeInfoID;
                 }
@@ -555,7 +555,7 @@ namespace LearningCenter
             }
         }
 
-        internal static long ChangeStatTimeInfo(int statType, string materialName, string unitName)
+        internal static long ChangeStatTimeInfo(StatType statType, string materialName, string unitName)
         {
             using (CommonSvr.CommonService service = new CommonSvr.CommonService())
             {
@@ -567,7 +567,7 @@ namespace LearningCenter
                         service.UpdateStudentStudyEndTime(WinContext.CurrentUser.SessionToken, CurrentStudyTimeInfoID);
                     CurrentStatType = statType;
                     if (CurrentClass.GradeName != null)
-                        CurrentStudyTimeInfoID = service.AddStudentStutyTimeInfo(WinContext.CurrentUser.SessionToken, CurrentClass.ClassNo, CurrentStatType, materialName, unitName);
+                        CurrentStudyTimeInfoID = service.AddStudentStutyTimeInfo(WinContext.CurrentUser.SessionToken, CurrentClass.ClassNo, (int)CurrentStatType, materialName, unitName);
                     else CurrentStudyTimeInfoID = -1;
                     return CurrentStudyTimeInfoID;
                 }
@@ -654,11 +654,11 @@ namespace LearningCenter
 
         public static bool FormCloseWithoutCheck = false;
 
-        internal static int GetTestControl(string classno,string materialname,string unitname)
+        internal static TestControlType GetTestControl(string classno,string materialname,string unitname)
         {
             using (CommonSvr.CommonService service = new CommonSvr.CommonService())
             {
-                return service.GetTestControlType(classno, materialname, unitname);
+                return (TestControlType)service.GetTestControlType(classno, materialname, unitname);
             }
         }
 
