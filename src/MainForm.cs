@@ -66,7 +66,7 @@ namespace LearningCenter
                 // Without a class, or with a class that has no grade, the assist menu is trimmed
                 // and the study, upload and alive timers are turned off. Nothing is counted or
                 // uploaded.
-                if (WinContext.CurrentClass == null || (WinContext.CurrentClass != null && WinContext.CurrentClass.GradeName == null))
+                if (WinContext.CurrentClass == null || WinContext.CurrentClass.GradeName == null)
                 {
                     MenuHelper.RemoveMenuAfterSeparator(MenuHelper.MENU_ASSIST);
                     tAlive.Enabled = false;
@@ -230,11 +230,10 @@ namespace LearningCenter
             UnitSetup unitSetup = mnu.Tag as UnitSetup;
             string material = unitSetup.CourseName;
             string unitName = unitSetup.Name;
-            int unitNum=int.MaxValue;
             // The unit number is the text after the first '_' in the unit name, so "Unit_3" gives
             // 3. A name without '_' is parsed whole, and a non-numeric result throws
             // FormatException.
-            unitNum = Convert.ToInt32(unitName.Substring(unitName.IndexOf('_') + 1));
+            int unitNum = Convert.ToInt32(unitName.Substring(unitName.IndexOf('_') + 1));
             //获取课件授权信息，验证用户是否完成授权
             if (!SetMaterialAuth(material)&&unitNum>2)
             {
@@ -350,7 +349,7 @@ namespace LearningCenter
             }
 
             long studentStudyTimeInfoId = WinContext.ChangeStatTimeInfo(WinContext.StatType.LearningCenter, string.Empty, string.Empty);
-            if (studentStudyTimeInfoId == long.MinValue) return; ;
+            if (studentStudyTimeInfoId == long.MinValue) return;
 
             // Retry closes the form without logging out. The open stat record was switched to the
             // learning center first.
@@ -1055,8 +1054,7 @@ namespace LearningCenter
                     string serviceUrl = Properties.Settings.Default.LearningCenter_CommonSvr_CommonService;
                     serviceUrl = serviceUrl.Substring(0, serviceUrl.LastIndexOf("/"));
                     serviceUrl = serviceUrl.Substring(0, serviceUrl.LastIndexOf("/") + 1);
-                    string clientPath = Properties.Settings.Default.NPTest_Client_Root;
-                    string exePath = Path.Combine(clientPath, "TestClient.exe");
+                    string exePath = Path.Combine(testClientRoot, "TestClient.exe");
                     string args = "\"unittest\" \"{0}\" \"{1}\" \"{2}\" \"{3}\" \"{4}\"";
                     Process p = Process.Start(
                         exePath,
